@@ -25,7 +25,6 @@ public abstract class Scene : IDisposable
   protected Scene(params Assembly[] others)
   {
     Console.SetOut(Output);
-    ObjectDB.instance = new ObjectDB();
     ItemDrop.s_created.Clear();
     ForgetOtherPlugin();
 
