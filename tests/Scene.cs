@@ -47,10 +47,9 @@ public abstract class Scene : IDisposable
   // Fill looks the other plug-in up once a game; each test is a new game.
   protected static void ForgetOtherPlugin()
   {
-    foreach ((string name, object value) in new (string, object)[]
-      { ("_surtlingLookedUp", false), ("_surtlingKeyStale", true), ("_loggedFallback", null) })
+    foreach (FieldInfo field in typeof(Fill).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
     {
-      typeof(Fill).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
+      if (field.Name.StartsWith("_")) field.SetValue(null, field.Name == "_surtlingKeyStale" ? true : null);
     }
   }
 
