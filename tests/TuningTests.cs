@@ -58,8 +58,9 @@ public class TuningTests : Scene
   {
     Set("Smelters", "Enabled", true);
     Set("Smelters", "Ore multiplier", 1.33f);
+    Set("Smelters", "Fuel multiplier", 1.33f);
     Smelter smelter = Piece<Smelter>(s => { });
-    Assert.Equal((13, 40), (smelter.m_maxOre, smelter.m_maxFuel));
+    Assert.Equal((13, 27), (smelter.m_maxOre, smelter.m_maxFuel));
   }
 
   [Fact]
