@@ -168,12 +168,3 @@ public class FillTests : Scene
     Assert.False(Fill.KeyHeld(true));
   }
 }
-
-internal static class SceneExtensions
-{
-  public static T With<T>(this T piece, System.Action<T> change)
-  {
-    change(piece);
-    return piece;
-  }
-}

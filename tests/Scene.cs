@@ -98,3 +98,12 @@ public abstract class Scene : IDisposable
 
   protected int Held(ItemDrop prefab) => Player.GetInventory().CountItems(prefab.m_itemData.m_shared.m_name);
 }
+
+internal static class SceneExtensions
+{
+  public static T With<T>(this T piece, Action<T> change)
+  {
+    change(piece);
+    return piece;
+  }
+}
