@@ -198,19 +198,19 @@ public abstract class AcceptableValueBase
 
 public class AcceptableValueRange<T> : AcceptableValueBase where T : IComparable
 {
+  private readonly T _min;
+  private readonly T _max;
+
   public AcceptableValueRange(T minValue, T maxValue)
   {
-    MinValue = minValue;
-    MaxValue = maxValue;
+    _min = minValue;
+    _max = maxValue;
   }
-
-  public T MinValue { get; }
-  public T MaxValue { get; }
 
   public override object Clamp(object value)
   {
-    if (MinValue.CompareTo(value) > 0) return MinValue;
-    return MaxValue.CompareTo(value) < 0 ? MaxValue : value;
+    if (_min.CompareTo(value) > 0) return _min;
+    return _max.CompareTo(value) < 0 ? _max : value;
   }
 }
 
