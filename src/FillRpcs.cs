@@ -19,6 +19,8 @@ public static class FillRpcs
       {
         if (!__instance.m_nview.IsOwner()) return;
 
+        // A client never sends more than the fire holds.
+        count = Mathf.Min(count, (int)__instance.m_maxFuel);
         int take = Mathf.Clamp(FireplaceFill.Room(__instance), 0, count);
         if (take > 0) __instance.AddFuel(take);
 
@@ -39,6 +41,8 @@ public static class FillRpcs
         {
           if (!__instance.m_nview.IsOwner()) return;
 
+          // A client never sends more than the smelter holds.
+          count = Mathf.Min(count, __instance.m_maxFuel);
           float fuel = __instance.GetFuel();
           int take = Mathf.Clamp(Fill.FuelRoom(__instance.m_maxFuel, fuel), 0, count);
 
@@ -56,10 +60,11 @@ public static class FillRpcs
     __instance.m_nview.Register<string, int, bool>(Fill.RpcOre,
       delegate(long sender, string prefab, int count, bool cheated)
       {
-        if (!__instance.m_nview.IsOwner()) return;
+        if (!__instance.m_nview.IsOwner() || !__instance.IsItemAllowed(prefab)) return;
 
-        int take = __instance.IsItemAllowed(prefab) ?
-          Mathf.Clamp(__instance.m_maxOre - __instance.GetQueueSize(), 0, count) : 0;
+        // A client never sends more than the queue holds, nor what it can't take.
+        count = Mathf.Min(count, __instance.m_maxOre);
+        int take = Mathf.Clamp(__instance.m_maxOre - __instance.GetQueueSize(), 0, count);
 
         for (int i = 0; i < take; i++) __instance.QueueOre(prefab, cheated);
         if (take > 0) __instance.m_oreAddedEffects.Create(__instance.transform.position,
@@ -81,6 +86,8 @@ public static class FillRpcs
       {
         if (!__instance.m_nview.IsOwner()) return;
 
+        // A client never sends more than the oven holds.
+        count = Mathf.Min(count, __instance.m_maxFuel);
         float fuel = __instance.GetFuel();
         int take = Mathf.Clamp(Fill.FuelRoom(__instance.m_maxFuel, fuel), 0, count);
 

@@ -110,20 +110,34 @@ public class FillTests : Scene
   {
     Fireplace fire = Fire(7f);
     Smelter smelter = Smelter();
+    for (int i = 0; i < 5; i++) smelter.QueueOre("CopperOre", false);
+    smelter.SetFuel(15f);
     CookingStation oven = Oven();
+    oven.SetFuel(8f);
 
     fire.m_nview.InvokeRPC(Fill.RpcFuel, 5);
-    smelter.m_nview.InvokeRPC(Fill.RpcOre, "CopperOre", 22, false);
-    smelter.m_nview.InvokeRPC(Fill.RpcFuel, 25);
-    oven.m_nview.InvokeRPC(Fill.RpcFuel, 12);
+    smelter.m_nview.InvokeRPC(Fill.RpcOre, "CopperOre", 2, false);
+    smelter.m_nview.InvokeRPC(Fill.RpcOre, "CopperOre", 10, false);
+    smelter.m_nview.InvokeRPC(Fill.RpcFuel, 10);
+    oven.m_nview.InvokeRPC(Fill.RpcFuel, 4);
 
     Assert.Equal(10f, fire.m_nview.GetZDO().GetFloat(ZDOVars.s_fuel, 0f));
     Assert.Equal(10, smelter.GetQueueSize());
     Assert.Equal(20f, smelter.GetFuel());
     Assert.Equal(10f, oven.GetFuel());
     Assert.Equal(2 + 2, Dropped(_wood));
-    Assert.Equal(12, Dropped(_copper));
+    Assert.Equal(7, Dropped(_copper));
     Assert.Equal(5, Dropped(_coal));
+
+    // No more than a piece holds comes back, and nothing it doesn't take.
+    smelter.m_nview.InvokeRPC(Fill.RpcOre, "Wood", 5, false);
+    smelter.m_nview.InvokeRPC(Fill.RpcOre, "CopperOre", 1000, false);
+    fire.m_nview.InvokeRPC(Fill.RpcFuel, 1000);
+    smelter.m_nview.InvokeRPC(Fill.RpcFuel, 1000);
+    oven.m_nview.InvokeRPC(Fill.RpcFuel, 1000);
+    Assert.Equal(4 + 10 + 10, Dropped(_wood));
+    Assert.Equal(7 + 10, Dropped(_copper));
+    Assert.Equal(5 + 20, Dropped(_coal));
     Assert.All(ItemDrop.s_created, d => Assert.InRange(d.m_itemData.m_stack, 1, d.m_itemData.m_shared.m_maxStackSize));
   }
 
