@@ -1,9 +1,6 @@
 using System.Collections.Generic;
-using System.Linq;
 using BepInEx.Bootstrap;
 using BepInEx.Configuration;
-using HarmonyLib;
-using Jotunn.Extensions;
 using UnityEngine;
 
 namespace CyveRa;

@@ -5,7 +5,6 @@
  */
 using HarmonyLib;
 using System.Runtime.CompilerServices;
-using UnityEngine;
 
 namespace CyveRa
 {

@@ -4,7 +4,6 @@
  */
 using HarmonyLib;
 using System.Runtime.CompilerServices;
-using UnityEngine;
 
 namespace CyveRa
 {
